@@ -99,7 +99,7 @@ public class LoadingManager : MonoBehaviour {
 		}
 	}
 
-	void Btn_GuestLogin(){
+	public void Btn_GuestLogin(){
 		
 		if (guestPanel.activeSelf) {
 			guestPanel.SetActive (false);

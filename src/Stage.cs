@@ -412,9 +412,8 @@ public class Stage : MonoBehaviour {
                     Debug.Log ("NomalMath / MathId: " + mId + " Created.");
                     _id = mId;
                     _type = mathType.NormalMath.ToString ();
-                } else {
-                    return _data [idx] [reel];
                 }
+                return _data [idx] [reel];
                 break;
             case mathType.FreeSpinMath:
                 if (_id != mId || _type != mathType.FreeSpinMath.ToString ()) {
@@ -422,9 +421,8 @@ public class Stage : MonoBehaviour {
                     Debug.Log ("FreeSpinMath / MathId: " + mId + " Created.");
                     _id = mId;
                     _type = mathType.FreeSpinMath.ToString ();
-                } else {
-                    return _data [idx] [reel];
                 }
+                return _data [idx] [reel];
                 break;
             case mathType.LuckySpinsMath:
                 if (_id != mId || _type != mathType.LuckySpinsMath.ToString ()) {
@@ -432,9 +430,8 @@ public class Stage : MonoBehaviour {
                     Debug.Log ("LuckySpinsMath / MathId: " + mId + " Created.");
                     _id = mId;
                     _type = mathType.LuckySpinsMath.ToString ();
-                } else {
-                    return _data [idx] [reel];
                 }
+                return _data [idx] [reel];
                 break;
             case mathType.LuckyTimeMath:
                 if (_id != mId || _type != mathType.LuckyTimeMath.ToString ()) {
@@ -442,9 +439,8 @@ public class Stage : MonoBehaviour {
                     Debug.Log ("LuckyTimeMath / MathId: " + mId + " Created.");
                     _id = mId;
                     _type = mathType.LuckyTimeMath.ToString ();
-                } else {
-                    return _data [idx] [reel];
                 }
+                return _data [idx] [reel];
                 break;
             default:
                 break;

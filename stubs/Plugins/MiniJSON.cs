@@ -1,0 +1,41 @@
+// Stands in for the MiniJSON plugin: Json.Deserialize hands on to System.Text.Json.
+using System.Collections.Generic;
+using System.Text.Json;
+
+namespace MiniJSON
+{
+    public static class Json
+    {
+        // Objects become Dictionary<string, object>, arrays List<object>, integers long, other numbers double;
+        // null for null or malformed text, as MiniJSON answers.
+        public static object Deserialize(string json)
+        {
+            if (json == null) return null;
+            try
+            {
+                using (var doc = JsonDocument.Parse(json)) return Convert(doc.RootElement);
+            }
+            catch (JsonException) { return null; }
+        }
+
+        static object Convert(JsonElement e)
+        {
+            switch (e.ValueKind)
+            {
+                case JsonValueKind.Object:
+                    var d = new Dictionary<string, object>();
+                    foreach (var p in e.EnumerateObject()) d[p.Name] = Convert(p.Value);
+                    return d;
+                case JsonValueKind.Array:
+                    var l = new List<object>();
+                    foreach (var x in e.EnumerateArray()) l.Add(Convert(x));
+                    return l;
+                case JsonValueKind.String: return e.GetString();
+                case JsonValueKind.Number: return e.TryGetInt64(out long n) ? (object)n : e.GetDouble();
+                case JsonValueKind.True: return true;
+                case JsonValueKind.False: return false;
+                default: return null;
+            }
+        }
+    }
+}
