@@ -92,12 +92,6 @@ public static class Commands
                 case "offline":   // the device loses (on) or regains (off) its connection
                     Engine.Offline = p.Length < 2 || p[1] != "off";
                     return "";
-                case "click":
-                    var bo = GameObject.Find(p.Length > 1 ? p[1] : "");
-                    var btn = bo == null ? null : bo.GetComponent<Button>();
-                    if (btn == null) return "error: no active button " + (p.Length > 1 ? p[1] : "");
-                    if (btn.interactable) btn.onClick.Invoke();
-                    return "";
             }
             if (p.Length < 2) return "error: unknown command " + p[0];
             return Call(p[0], p[1], p.Length > 2 ? p[2] : null);

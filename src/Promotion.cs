@@ -52,6 +52,7 @@ public class Promotion : MonoBehaviour
 			// get response
 			string res = dict ["result"].ToString ();
 			if (res == "1") {
+				Shop.shop.resultPanel.SetActive (true);
 				Shop.shop.resultPanel.transform.FindChild ("Descryption").GetComponent<Text> ().text = "You Have Promotion Items Already. Thank you.";
 			} else {
 				if (promotionPanel.activeSelf == true) {
