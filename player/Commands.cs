@@ -99,14 +99,18 @@ public static class Commands
         catch (Exception e) { return "error: " + Describe(e); }
     }
 
-    // `<object> <handler> [argument]`: the public method on a component of that active object.
+    // `<object> <handler> [argument]`: the public method on a component of that active object;
+    // `<Component>.<handler>` picks the component where two share a handler's name (Btn_Collect).
     static string Call(string objName, string method, string arg)
     {
         var go = GameObject.Find(objName);
         if (go == null) return "error: no active object " + objName;
         int n = arg == null ? 0 : 1;
+        string type = method.Contains('.') ? method.Substring(0, method.IndexOf('.')) : null;
+        if (type != null) method = method.Substring(type.Length + 1);
         foreach (var c in go.GetComponents<Component>())
         {
+            if (type != null && c.GetType().Name != type) continue;
             var m = c.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
                 .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == n);
             if (m == null) continue;

@@ -69,12 +69,5 @@ static class Steps
         Play.Wait(0.1f);
     }
 
-    // A press on a button that no typed command reaches by name alone.
-    public static void Click(string path)
-    {
-        Assert.True(Play.Active(path), path);
-        Play.Find(path).GetComponent<Button>().onClick.Invoke();
-    }
-
     public static string Money(ulong v) { return GlobalManager.gm.makecurrency(v.ToString()); }
 }

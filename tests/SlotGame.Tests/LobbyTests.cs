@@ -19,7 +19,7 @@ public class LobbyTests
         Play.Until(() => Play.Active("GiftBoxPanel"));
         var u = Play.User;
         u.coin = 1234567; u.gem = 12345; u.lst = 100; u.fst = 99;
-        Play.Do("Managers Btn_Close");
+        Play.Do("Managers GiftBox.Btn_Close");
         Play.Until(() => Play.Text("Top/CoinsTxt") == "1,234,567");
         Assert.Equal(new[] { "12,345", "99+", "99" }, new[] { "GemsTxt", "LuckyTicketTxt", "FreeTicketTxt" }.Select(t => Play.Text("Top/" + t)));
     }
@@ -32,7 +32,7 @@ public class LobbyTests
         Assert.Equal("1,000,000", Play.Text(Day(5, "_On/AmountTxt")));
         Assert.True(Play.Active(Day(1, "_Select")));
         Assert.False(Play.Active(Day(1, "_Off")));
-        Play.Do("Managers Btn_Collect");
+        Play.Do("Managers DailyBonus.Btn_Collect");
         Assert.True(Play.Active(Day(1, "_Off")));
         Play.Wait(1.3f);
         Assert.False(Play.Active("DailyBonusPanel"));
@@ -80,7 +80,7 @@ public class LobbyTests
         Play.Do("Managers Btn_GiftBoxTakeItemAll");
         Play.Until(() => Play.Text("CountTxt") == "Total 0 Items");
         Assert.True(!Play.Active("ItemBG/Item0") && !Play.Active("NextBtn") && Play.User.gifts.Count == 0);
-        Play.Do("Managers Btn_Close");
+        Play.Do("Managers GiftBox.Btn_Close");
         Assert.False(Play.Active("GiftBoxPanel"));
         Play.Until(() => GlobalManager.credit == Play.User.coin);
     }
@@ -94,7 +94,7 @@ public class LobbyTests
         Play.Do("Managers Btn_GiftBox");
         Play.Until(() => Play.Active("ItemBG/Item7"));
         Assert.False(Play.Active("NextBtn"));
-        Play.Do("Managers Btn_Close");
+        Play.Do("Managers GiftBox.Btn_Close");
         Play.User.gifts.Add(new GameServer.Gift { no = 99999, itemNo = 4, quantity = 1 });
         Play.Do("Managers Btn_GiftBox");
         Play.Until(() => Play.Active("NextBtn"));
@@ -124,7 +124,7 @@ public class LobbyTests
         Play.Until(() => Play.Active("TimeBonusResult"));
         Assert.Equal(new[] { "1.00M", "2", "2.00M" }, new[] { "GetTxt", "VIPTxt", "TotalTxt" }.Select(t => Play.Text("TimeBonusResult/" + t)));
         Assert.Equal("RewardCoin", Play.Image("TimeBonusResult/Img1").sprite.name);
-        Steps.Click("TimeBonusResult/CollectBtn");
+        Play.Do("Managers TimeBonus.Btn_Collect");
         Assert.Equal(credit + 2000000, GlobalManager.credit);
         Play.Until(() => Play.User.coin == credit + 2000000 && Play.Text("Top/CoinsTxt") == Steps.Money(credit + 2000000));
         Play.Until(() => Play.Text("TimeTxt").StartsWith("02:59:5") && Play.Active("TimeBonusOff"));
@@ -243,7 +243,7 @@ public class LobbyTests
     {
         string data = Play.NewData();
         Play.Lobby(data);
-        Steps.Click("PromotionPanel/CloseBtn");
+        Play.Do("Managers Promotion.Btn_Close");
         Assert.False(Play.Active("PromotionPanel"));
         Play.Start(data);
         Play.Until(() => Engine.LoadedScene == 1);

@@ -54,7 +54,7 @@ static class Play
     public static void Stage()
     {
         Lobby();
-        Do("Managers Btn_Collect");
+        Do("Managers DailyBonus.Btn_Collect");
         Wait(3);
         Do("Managers LoadScene 2");
         Until(() => Engine.LoadedScene == 2 && Active("SpinBtn"));
