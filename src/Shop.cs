@@ -138,14 +138,6 @@ public class Shop : MonoBehaviour, IStoreListener {
         }
     }
 
-    public void OnInitializeFailed (InitializationFailureReason error) {
-        Debug.Log ("IAP initialize failed: " + error);
-        if (pendingProductId != string.Empty) {
-            pendingProductId = string.Empty;
-            ShowResult ("Purchase failed: " + error);
-        }
-    }
-
     public PurchaseProcessingResult ProcessPurchase (PurchaseEventArgs e) {
         string id = e.purchasedProduct.definition.id;
 

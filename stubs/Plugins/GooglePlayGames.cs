@@ -36,15 +36,15 @@ namespace GooglePlayGames
         public static void SignOut()
         {
             acceptedId = acceptedName = acceptedEmail = null;
-            Instance.user.Set(false, string.Empty, string.Empty, string.Empty);
+            Instance.user.Set(string.Empty, string.Empty, string.Empty);
         }
 
         public ILocalUser localUser { get { return user; } }
 
         internal static bool TrySignIn(PlayGamesLocalUser u)
         {
-            if (acceptedId == null) { u.Set(false, string.Empty, string.Empty, string.Empty); return false; }
-            u.Set(true, acceptedId, acceptedName ?? string.Empty, acceptedEmail ?? string.Empty);
+            if (acceptedId == null) { u.Set(string.Empty, string.Empty, string.Empty); return false; }
+            u.Set(acceptedId, acceptedName ?? string.Empty, acceptedEmail ?? string.Empty);
             return true;
         }
     }
@@ -52,12 +52,10 @@ namespace GooglePlayGames
     public class PlayGamesLocalUser : ILocalUser
     {
         string mId = string.Empty, mName = string.Empty, mEmail = string.Empty;
-        bool mAuthenticated;
 
         public string userName { get { return mName; } }
         public string id { get { return mId; } }
         public string Email { get { return mEmail; } }
-        public bool authenticated { get { return mAuthenticated; } }
 
         public void Authenticate(Action<bool> callback)
         {
@@ -65,9 +63,9 @@ namespace GooglePlayGames
             if (callback != null) callback(ok);
         }
 
-        internal void Set(bool auth, string id, string name, string email)
+        internal void Set(string id, string name, string email)
         {
-            mAuthenticated = auth; mId = id; mName = name; mEmail = email;
+            mId = id; mName = name; mEmail = email;
         }
     }
 }

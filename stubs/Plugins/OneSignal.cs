@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 public static class OneSignal
 {
-    public enum LOG_LEVEL { NONE, FATAL, ERROR, WARN, INFO, DEBUG, VERBOSE }
+    public enum LOG_LEVEL { DEBUG }
 
     public delegate void NotificationReceived(string message, Dictionary<string, object> additionalData, bool isActive);
     public delegate void IdsAvailable(string playerID, string pushToken);
@@ -14,16 +14,9 @@ public static class OneSignal
     public const string UserId = "onesignal-stand-in-user";
 
     // What was asked, for tests.
-    public static string appId;
-    public static NotificationReceived notificationDelegate;
     public static int idsAvailableRequests;                        // GetIdsAvailable calls (a local push asked)
-    public static readonly List<Dictionary<string, object>> postedNotifications = new List<Dictionary<string, object>>();
 
-    public static void Init(string appId, string googleProjectNumber, NotificationReceived inNotificationDelegate)
-    {
-        OneSignal.appId = appId;
-        notificationDelegate = inNotificationDelegate;
-    }
+    public static void Init(string appId, string googleProjectNumber, NotificationReceived inNotificationDelegate) { }
 
     public static void SetLogLevel(LOG_LEVEL inLogLevel, LOG_LEVEL inVisualLevel) { }
 
@@ -38,7 +31,6 @@ public static class OneSignal
     // Never reached by the game (the push token is null); kept and answered as sent.
     public static void PostNotification(Dictionary<string, object> data, OnPostNotificationSuccess inOnPostNotificationSuccess, OnPostNotificationFailure inOnPostNotificationFailure)
     {
-        postedNotifications.Add(data);
         if (inOnPostNotificationSuccess != null) inOnPostNotificationSuccess(new Dictionary<string, object> { { "id", "stand-in" } });
     }
 }

@@ -13,14 +13,9 @@ namespace UnityEngine.Advertisements
     public static class Advertisement
     {
         static ShowResult? next;
-        public static bool isInitialized { get; private set; }
 
-        public static void Initialize(string gameId) { Initialize(gameId, false); }
-        public static void Initialize(string gameId, bool testMode) { isInitialized = true; }
-        public static bool IsReady() { return true; }
+        public static void Initialize(string gameId, bool testMode) { }
         public static bool IsReady(string placementId) { return true; }
-        public static void Show() { Show(null, null); }
-        public static void Show(string placementId) { Show(placementId, null); }
 
         /// <summary>Answers at once through options.resultCallback.</summary>
         public static void Show(string placementId, ShowOptions options)
@@ -33,6 +28,6 @@ namespace UnityEngine.Advertisements
         /// <summary>Only a test's own call: the next Show answers r (one show).</summary>
         public static void SetNextResult(ShowResult r) { next = r; }
 
-        internal static void Reset() { next = null; isInitialized = false; }
+        internal static void Reset() { next = null; }
     }
 }

@@ -271,12 +271,9 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
-
     public sealed class Coroutine : YieldInstruction
     {
-        internal MonoBehaviour owner; internal string name; internal IEnumerator root;
+        internal MonoBehaviour owner; internal string name;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal bool done; internal int resumeFrame; internal double resumeTime; internal object waitFor;
     }
@@ -294,7 +291,6 @@ namespace UnityEngine
                 if (awoken && !destroyed && gameObject.activeInHierarchy) { if (value) EngineEnable(); else EngineDisable(); }
             }
         }
-        public bool isActiveAndEnabled { get { return on && !destroyed && gameObject.activeInHierarchy; } }
         internal override bool IsOn { get { return on; } }
     }
 
@@ -340,7 +336,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
                 return null;
             }
-            var co = new Coroutine { owner = this, name = name, root = routine };
+            var co = new Coroutine { owner = this, name = name };
             co.stack.Push(routine);
             Engine.coroutines.Add(co);
             Engine.Step(co);
@@ -348,12 +344,9 @@ namespace UnityEngine
         }
 
         public void StopCoroutine(string methodName) { foreach (var c in Engine.coroutines) if (c.owner == this && c.name == methodName) c.done = true; }
-        public void StopCoroutine(IEnumerator routine) { foreach (var c in Engine.coroutines) if (c.owner == this && c.root == routine) c.done = true; }
-        public void StopCoroutine(Coroutine routine) { if (routine != null && routine.owner == this) routine.done = true; }
         public void StopAllCoroutines() { foreach (var c in Engine.coroutines) if (c.owner == this) c.done = true; }
 
         public void Invoke(string methodName, float time) { Schedule(methodName, time, 0); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { Schedule(methodName, time, repeatRate); }
 
         void Schedule(string methodName, float delay, float repeat)
         {
@@ -363,37 +356,23 @@ namespace UnityEngine
         }
 
         public void CancelInvoke() { foreach (var i in Engine.invokes) if (i.owner == this) i.cancelled = true; }
-        public void CancelInvoke(string methodName) { foreach (var i in Engine.invokes) if (i.owner == this && i.method != null && i.method.Name == methodName) i.cancelled = true; }
-        public bool IsInvoking() { return Engine.invokes.Any(i => i.owner == this && !i.cancelled); }
-        public bool IsInvoking(string methodName) { return Engine.invokes.Any(i => i.owner == this && !i.cancelled && i.method != null && i.method.Name == methodName); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public static class Time
     {
         public static float timeScale = 1f;
         public static float deltaTime { get { return 1f / 60f * timeScale; } }
-        public static float unscaledDeltaTime { get { return 1f / 60f; } }
-        public static float fixedDeltaTime { get { return 1f / 60f; } }
         public static float time { get { return (float)Engine.time; } }
-        public static float unscaledTime { get { return (float)Engine.realTime; } }
-        public static float realtimeSinceStartup { get { return (float)Engine.realTime; } }
-        public static int frameCount { get { return Engine.frame; } }
     }
 
     public static class Input
     {
         /// <summary>True during the frame after Engine.PressKey(key).</summary>
         public static bool GetKeyDown(KeyCode key) { return Engine.IsDown(key); }
-        public static bool GetKey(KeyCode key) { return Engine.IsDown(key); }
     }
 
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Delete = 127, UpArrow = 273, DownArrow, RightArrow, LeftArrow, Home = 278, End = 279, Menu = 319
+        Escape = 27
     }
 }

@@ -7,8 +7,7 @@ using UnityEngine.SocialPlatforms;
 
 namespace UnityEngine
 {
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum RuntimePlatform { WindowsEditor = 7, Android = 11 }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
     public static class Application
     {
@@ -20,8 +19,6 @@ namespace UnityEngine
         {
             get { return Engine.Offline ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork; }
         }
-        public static bool isPlaying { get { return true; } }
-        public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
     }
 
     /// <summary>Kept in Engine.DataPath/playerprefs.json, written on every change.</summary>
@@ -62,19 +59,13 @@ namespace UnityEngine
 
         public static void SetString(string key, string value) { lock (gate) { var s = S(); Drop(s, key); s.strings[key] = value ?? ""; Write(); } }
         public static void SetInt(string key, int value) { lock (gate) { var s = S(); Drop(s, key); s.ints[key] = value; Write(); } }
-        public static void SetFloat(string key, float value) { lock (gate) { var s = S(); Drop(s, key); s.floats[key] = value; Write(); } }
 
         public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue) { lock (gate) { string v; return S().strings.TryGetValue(key, out v) ? v : defaultValue; } }
         public static int GetInt(string key) { return GetInt(key, 0); }
         public static int GetInt(string key, int defaultValue) { lock (gate) { int v; return S().ints.TryGetValue(key, out v) ? v : defaultValue; } }
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
-        public static float GetFloat(string key, float defaultValue) { lock (gate) { float v; return S().floats.TryGetValue(key, out v) ? v : defaultValue; } }
 
         public static bool HasKey(string key) { lock (gate) { var s = S(); return s.strings.ContainsKey(key) || s.ints.ContainsKey(key) || s.floats.ContainsKey(key); } }
-        public static void DeleteKey(string key) { lock (gate) { Drop(S(), key); Write(); } }
-        public static void DeleteAll() { lock (gate) { S(); store = new Store(); Write(); } }
-        public static void Save() { lock (gate) { S(); Write(); } }
     }
 
     public static class SystemInfo
@@ -91,11 +82,10 @@ namespace UnityEngine
                 return made;
             }
         }
-        public static string deviceModel { get { return "StandIn Device"; } }
     }
 
     /// <summary>Device stand-in: calls do nothing and answer empty objects or defaults, except java.lang.System.exit.</summary>
-    public class AndroidJavaObject : IDisposable
+    public class AndroidJavaObject
     {
         readonly string className;
         public AndroidJavaObject(string className, params object[] args) { this.className = className ?? ""; }
@@ -107,11 +97,7 @@ namespace UnityEngine
             if (className == "java.lang.System" && methodName == "exit") Application.Quit();
         }
         public T CallStatic<T>(string methodName, params object[] args) { return Empty<T>(); }
-        public T Get<T>(string fieldName) { return Empty<T>(); }
         public T GetStatic<T>(string fieldName) { return Empty<T>(); }
-        public void Set<T>(string fieldName, T val) { }
-        public void SetStatic<T>(string fieldName, T val) { }
-        public void Dispose() { }
 
         static T Empty<T>()
         {
@@ -136,16 +122,9 @@ namespace UnityEngine
 
 namespace UnityEngine.SocialPlatforms
 {
-    public interface IUserProfile
-    {
-        string userName { get; }
-        string id { get; }
-    }
-
-    public interface ILocalUser : IUserProfile
+    public interface ILocalUser
     {
         void Authenticate(Action<bool> callback);
-        bool authenticated { get; }
     }
 
     public interface ISocialPlatform
@@ -158,9 +137,6 @@ namespace UnityEngine.SocialPlatforms
     {
         class User : ILocalUser
         {
-            public string userName { get { return ""; } }
-            public string id { get { return ""; } }
-            public bool authenticated { get { return false; } }
             public void Authenticate(Action<bool> callback) { if (callback != null) callback(false); }
         }
         readonly User user = new User();

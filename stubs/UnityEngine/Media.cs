@@ -28,9 +28,6 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Texture2D texture;
-        public Rect rect;
-        public Vector2 pivot;
-        public float pixelsPerUnit = 100f;
 
         public Sprite() { }
 
@@ -41,20 +38,14 @@ namespace UnityEngine
             if (rect.x < 0 || rect.y < 0 || rect.width < 0 || rect.height < 0 || rect.xMax > texture.width || rect.yMax > texture.height)
                 throw new ArgumentException("Could not create sprite (" + rect.x + ", " + rect.y + ", " + rect.width + ", " + rect.height
                     + ") from a " + texture.width + "x" + texture.height + " texture.");
-            return new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit };
+            return new Sprite { texture = texture };
         }
     }
 
-    public class Renderer : Component
-    {
-        bool on = true;
-        public bool enabled { get { return on; } set { on = value; } }
-        internal override bool IsOn { get { return on; } }
-    }
+    public class Renderer : Component { }
 
     public class SpriteRenderer : Renderer
     {
-        public Sprite sprite;
         public Color color = Color.white;
     }
 
@@ -67,10 +58,6 @@ namespace UnityEngine
 
         internal override void EngineEnable() { since = Engine.time; }
         internal override void EngineDisable() { since = double.NegativeInfinity; }
-
-        public void Play() { since = Engine.time; }
-        public void Stop() { since = double.NegativeInfinity; }
-        public bool isPlaying { get { return IsAlive(false); } }
 
         public bool IsAlive(bool withChildren = true)
         {
@@ -86,20 +73,14 @@ namespace UnityEngine
     {
         /// <summary>Seconds; 0 (blank placeholder) plays until stopped.</summary>
         public float length;
-        public AudioClip() { }
         public AudioClip(string name) { this.name = name; }
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-        {
-            return new AudioClip(name) { length = frequency > 0 ? (float)lengthSamples / frequency : 0 };
-        }
     }
 
     /// <summary>Keeps clip, play, pause and mute state; time is the unscaled frame time, as audio ignores timeScale.</summary>
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public bool mute, loop, playOnAwake = true;
-        public float volume = 1f, pitch = 1f;
+        public bool mute, loop;
         bool playing, paused;
         double startedAt, pausedAt;
 
@@ -114,20 +95,11 @@ namespace UnityEngine
         }
 
         public void Play() { playing = true; paused = false; startedAt = Engine.realTime; }
-        public void Stop() { playing = false; paused = false; }
         public void Pause() { if (playing && !paused) { paused = true; pausedAt = Engine.realTime; } }
         public void UnPause() { if (paused) { paused = false; startedAt += Engine.realTime - pausedAt; } }
-        public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { }
     }
 
-    public class Animator : Behaviour
-    {
-        public void Play(string stateName) { }
-        public void SetTrigger(string name) { }
-        public void SetBool(string name, bool value) { }
-        public void SetInteger(string name, int value) { }
-    }
+    public class Animator : Behaviour { }
 
     public class Canvas : Behaviour
     {
@@ -136,9 +108,6 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public float orthographicSize = 5f;
-        public Color backgroundColor = Color.black;
-
         /// <summary>The first active, enabled Camera among the loaded objects.</summary>
         public static Camera main
         {

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: Object, GameObject, Component and Transform.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -22,7 +21,6 @@ namespace UnityEngine
             else if (obj is Component) Engine.DestroyComponent((Component)obj);
             else obj.destroyed = true;
         }
-        public static void DestroyImmediate(Object obj) { Destroy(obj); }
 
         /// <summary>Keeps the object's root (and everything under it) through scene loads.</summary>
         public static void DontDestroyOnLoad(Object target)
@@ -46,7 +44,6 @@ namespace UnityEngine
         internal bool self = true, kept;
         readonly Transform tr;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
@@ -73,8 +70,7 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var need in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-                    if (need != null && GetComponent(need) == null) AddComponent(need);
+                if (GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
             var c = (Component)Activator.CreateInstance(type, true);
             Engine.AddComponent(this, c);
             return c;
@@ -117,8 +113,6 @@ namespace UnityEngine
             foreach (var go in Engine.objects) if (go.name == name && go.activeInHierarchy) return go;
             return null;
         }
-
-        public bool CompareTag(string t) { return tag == t; }
     }
 
     public class Component : Object
@@ -127,7 +121,6 @@ namespace UnityEngine
         public GameObject gameObject { get; internal set; }
         public Transform transform { get { return gameObject.transform; } }
         public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
-        public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
 
         internal virtual bool IsOn { get { return true; } }
         internal virtual void EngineAwake() { }
@@ -136,14 +129,10 @@ namespace UnityEngine
         internal virtual void EngineDestroy() { }
 
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
-        public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
-        public T GetComponentInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
-        public bool CompareTag(string t) { return gameObject.tag == t; }
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal readonly List<Transform> children = new List<Transform>();
         Transform parentT;
@@ -152,8 +141,6 @@ namespace UnityEngine
         public Vector3 localScale { get; set; } = Vector3.one;
         public Quaternion localRotation { get; set; } = Quaternion.identity;
         public Quaternion rotation { get { return localRotation; } set { localRotation = value; } }
-        public Vector3 eulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
-        public Vector3 localEulerAngles { get { return eulerAngles; } set { eulerAngles = value; } }
         public Vector3 position
         {
             get { return parentT == null ? localPosition : parentT.position + localPosition; }
@@ -162,8 +149,6 @@ namespace UnityEngine
 
         public Transform parent { get { return parentT; } set { SetParent(value); } }
         public Transform root { get { var t = this; while (t.parentT != null) t = t.parentT; return t; } }
-        public int childCount { get { return children.Count; } }
-        public Transform GetChild(int index) { return children[index]; }
 
         public void SetParent(Transform p) { SetParent(p, true); }
         public void SetParent(Transform p, bool worldPositionStays)
@@ -194,7 +179,5 @@ namespace UnityEngine
             return t;
         }
         public Transform FindChild(string n) { return Find(n); }
-
-        public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
     }
 }

@@ -7,7 +7,6 @@ namespace UnityEngine.Purchasing
     public interface IStoreListener
     {
         void OnInitialized(IStoreController controller, IExtensionProvider extensions);
-        void OnInitializeFailed(InitializationFailureReason error);
         PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e);
         void OnPurchaseFailed(Product product, PurchaseFailureReason reason);
     }
@@ -36,12 +35,11 @@ namespace UnityEngine.Purchasing
 
     public class ProductDefinition
     {
-        public ProductDefinition(string id, ProductType type) { this.id = id; this.type = type; }
+        public ProductDefinition(string id) { this.id = id; }
         public string id { get; private set; }
-        public ProductType type { get; private set; }
     }
 
-    public enum ProductType { Consumable, NonConsumable, Subscription }
+    public enum ProductType { Consumable }
 
     public class PurchaseEventArgs
     {
@@ -49,9 +47,8 @@ namespace UnityEngine.Purchasing
         public Product purchasedProduct { get; private set; }
     }
 
-    public enum PurchaseProcessingResult { Complete, Pending }
-    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+    public enum PurchaseProcessingResult { Complete }
+    public enum PurchaseFailureReason { ProductUnavailable, PaymentDeclined }
 
     public class StandardPurchasingModule
     {
@@ -65,7 +62,7 @@ namespace UnityEngine.Purchasing
         public static ConfigurationBuilder Instance(StandardPurchasingModule m) { return new ConfigurationBuilder(); }
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
-            if (!products.Any(p => p.id == id)) products.Add(new ProductDefinition(id, type));
+            if (!products.Any(p => p.id == id)) products.Add(new ProductDefinition(id));
             return this;
         }
     }

@@ -8,19 +8,12 @@ namespace UnityEngine
         public bool isDone { get { return done; } }
         /// <summary>0.9 until the scene is loaded, then 1.</summary>
         public float progress { get { return done ? 1f : 0.9f; } }
-        public bool allowSceneActivation = true;
         internal void Finish() { done = true; }
     }
 }
 
 namespace UnityEngine.SceneManagement
 {
-    public struct Scene
-    {
-        public int buildIndex;
-        public string name;
-    }
-
     public static class SceneManager
     {
         /// <summary>At once: drops every object not kept by DontDestroyOnLoad, runs the builder, then Awake and OnEnable.</summary>
@@ -33,7 +26,5 @@ namespace UnityEngine.SceneManagement
             Engine.RequestLoad(op);
             return op;
         }
-
-        public static Scene GetActiveScene() { return new Scene { buildIndex = Engine.LoadedScene, name = "Scene" + Engine.LoadedScene }; }
     }
 }

@@ -11,23 +11,19 @@ using System.Threading.Tasks;
 namespace UnityEngine
 {
     /// <summary>GET without data, POST (form url-encoded) with data; completes in the background.</summary>
-    public sealed class WWW : IDisposable
+    public sealed class WWW
     {
         static readonly HttpClient client = new HttpClient(new SocketsHttpHandler { UseCookies = false }) { Timeout = TimeSpan.FromSeconds(30) };
 
-        public readonly string url;
         volatile bool done;
         string err;
         byte[] data = new byte[0];
         Dictionary<string, string> headers = new Dictionary<string, string>();
         string textCache;
 
-        public WWW(string url) : this(url, (byte[])null, null) { }
         public WWW(string url, byte[] postData) : this(url, postData, null) { }
-        public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
-            this.url = url;
             var sent = headers == null ? null : new Dictionary<string, string>(headers);
             Task.Run(() => Send(url, postData, sent));
         }
@@ -72,7 +68,6 @@ namespace UnityEngine
         }
 
         public bool isDone { get { return done; } }
-        public float progress { get { return done ? 1f : 0f; } }
         /// <summary>null on success, the status ("404 Not Found") or the exception message otherwise.</summary>
         public string error { get { return done ? err : null; } }
         public byte[] bytes { get { return done ? data : new byte[0]; } }
@@ -92,7 +87,6 @@ namespace UnityEngine
         /// <summary>Upper-case keys, e.g. "SET-COOKIE".</summary>
         public Dictionary<string, string> responseHeaders { get { return done ? headers : new Dictionary<string, string>(); } }
         public Texture2D texture { get { var t = new Texture2D(8, 8); t.LoadImage(bytes); return t; } }
-        public void Dispose() { }
     }
 
     public sealed class WWWForm
@@ -104,10 +98,6 @@ namespace UnityEngine
         public byte[] data
         {
             get { return Encoding.UTF8.GetBytes(string.Join("&", fields.Select(f => WebUtility.UrlEncode(f.Key) + "=" + WebUtility.UrlEncode(f.Value)))); }
-        }
-        public Dictionary<string, string> headers
-        {
-            get { return new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } }; }
         }
     }
 }
