@@ -278,19 +278,6 @@ public class Slot : aSlot {
         return Stage.mathType.NormalMath;
     }
 
-    int MathIdCount (Stage.mathType type) {
-        switch (type) {
-            case Stage.mathType.FreeSpinMath:
-                return GlobalManager.freeSpinMathIds.Count;
-            case Stage.mathType.LuckySpinsMath:
-                return GlobalManager.luckySpinsMathIds.Count;
-            case Stage.mathType.LuckyTimeMath:
-                return GlobalManager.luckyTimeMathIds.Count;
-            default:
-                return GlobalManager.normalMathIds.Count;
-        }
-    }
-
     /// <summary>
     /// Starts one spin of the running mode. Free spins and lucky spins cost nothing; normal and
     /// lucky time spins take the bet first, and short of credit the refill panel opens instead.
@@ -301,10 +288,6 @@ public class Slot : aSlot {
         }
 
         Stage.mathType type = RunningMathType ();
-        if (MathIdCount (type) == 0) {
-            Debug.Log ("No math data for " + type);
-            return false;
-        }
 
         bool paid = type == Stage.mathType.NormalMath || type == Stage.mathType.LuckyTimeMath;
         int lineBet = refs.credits.betsPerLineValue;

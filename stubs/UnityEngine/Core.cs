@@ -76,7 +76,7 @@ namespace UnityEngine
                 if (inv.cancelled || time + Eps < inv.due) continue;
                 if (inv.owner != null && inv.owner.destroyed) { inv.cancelled = true; continue; }
                 if (inv.owner != null && !inv.owner.gameObject.activeInHierarchy) continue;
-                if (inv.repeat > 0) inv.due += inv.repeat; else inv.cancelled = true;
+                inv.cancelled = true;
                 Guard(inv.Fire);
             }
             invokes.RemoveAll(i => i.cancelled);
@@ -100,9 +100,7 @@ namespace UnityEngine
             try { builder(); } finally { building = false; }
             foreach (var c in components.ToArray())
             {
-                if (c.destroyed || c.awoken || !c.gameObject.activeInHierarchy) continue;
-                c.awoken = true; c.EngineAwake();
-                if (!c.destroyed && c.IsOn && c.gameObject.activeInHierarchy) c.EngineEnable();
+                if (!c.destroyed && !c.awoken && c.gameObject.activeInHierarchy) Wake(c);
             }
         }
 
@@ -128,8 +126,8 @@ namespace UnityEngine
                 foreach (var c in o.comps.ToArray())
                 {
                     if (c.destroyed || !o.activeInHierarchy) continue;
-                    if (!c.awoken) { c.awoken = true; c.EngineAwake(); }
-                    if (!c.destroyed && c.IsOn && o.activeInHierarchy) c.EngineEnable();
+                    if (!c.awoken) Wake(c);
+                    else if (c.IsOn) c.EngineEnable();
                 }
         }
 
@@ -150,11 +148,14 @@ namespace UnityEngine
             c.gameObject = go;
             go.comps.Add(c);
             components.Add(c);
-            if (!building && go.activeInHierarchy)
-            {
-                c.awoken = true; c.EngineAwake();
-                if (!c.destroyed && c.IsOn && go.activeInHierarchy) c.EngineEnable();
-            }
+            if (!building && go.activeInHierarchy) Wake(c);
+        }
+
+        // Awake, then OnEnable while the component is still on and active.
+        static void Wake(Component c)
+        {
+            c.awoken = true; c.EngineAwake();
+            if (!c.destroyed && c.IsOn && c.gameObject.activeInHierarchy) c.EngineEnable();
         }
 
         internal static void DestroyObject(GameObject go)
@@ -259,7 +260,7 @@ namespace UnityEngine
     internal sealed class Invocation
     {
         public MonoBehaviour owner; public MethodInfo method; public Action action;
-        public double due, repeat; public bool cancelled;
+        public double due; public bool cancelled;
         public object Fire() { if (action != null) action(); else method.Invoke(owner, null); return null; }
     }
 
@@ -346,13 +347,11 @@ namespace UnityEngine
         public void StopCoroutine(string methodName) { foreach (var c in Engine.coroutines) if (c.owner == this && c.name == methodName) c.done = true; }
         public void StopAllCoroutines() { foreach (var c in Engine.coroutines) if (c.owner == this) c.done = true; }
 
-        public void Invoke(string methodName, float time) { Schedule(methodName, time, 0); }
-
-        void Schedule(string methodName, float delay, float repeat)
+        public void Invoke(string methodName, float time)
         {
             var m = Engine.FindMethod(GetType(), methodName, 0);
             if (m == null) { Debug.LogError("Trying to Invoke method: " + GetType().Name + "." + methodName + " couldn't be called."); return; }
-            Engine.invokes.Add(new Invocation { owner = this, method = m, due = Engine.time + delay, repeat = repeat });
+            Engine.invokes.Add(new Invocation { owner = this, method = m, due = Engine.time + time });
         }
 
         public void CancelInvoke() { foreach (var i in Engine.invokes) if (i.owner == this) i.cancelled = true; }
