@@ -30,25 +30,28 @@ public class Bettings : MonoBehaviour
         switch (stage.slot.state)
         {
             case SlotState.ready:
+                int lastIdx = stage.slot.refs.credits.betsPerLineIdx;
                 stage.slot.refs.credits.betsPerLineIdx++;
                 if (stage.slot.refs.credits.betsPerLineIdx > stage.slot.refs.credits.maxBetPerLine)
                     stage.slot.refs.credits.betsPerLineIdx = stage.slot.refs.credits.maxBetPerLine;
 
 
-                // Skips steps whose canBet is false; if every step above is blocked, the index
-                // stays clamped at maxBetPerLine and the loop keeps testing that one entry.
+                // Skips steps whose canBet is false; if every step up to maxBetPerLine is blocked,
+                // the bet stays where it was.
                 while (!stage.slot.betsPerLine[stage.slot.refs.credits.betsPerLineIdx].canBet)
                 {
                     stage.slot.refs.credits.betsPerLineIdx++;
                     if (stage.slot.refs.credits.betsPerLineIdx > stage.slot.refs.credits.maxBetPerLine)
-                        stage.slot.refs.credits.betsPerLineIdx = stage.slot.refs.credits.maxBetPerLine;
-
+                    {
+                        stage.slot.refs.credits.betsPerLineIdx = lastIdx;
+                        break;
+                    }
                 }
                 ulong a = (ulong)stage.slot.betsPerLine[stage.slot.refs.credits.betsPerLineIdx].value;
-                // Steps back once if bet times lines would exceed credit, e.g. 50 per line over 20
-                // lines is 1000, so with 900 credit the previous step stays.
+                // Goes back to the previous bet if bet times lines would exceed credit, e.g. 50 per
+                // line over 20 lines is 1000, so with 900 credit the previous step stays.
                 if (a * (ulong)stage.slot.refs.credits.linesPlayed > GlobalManager.credit)
-                    stage.slot.refs.credits.betsPerLineIdx--;
+                    stage.slot.refs.credits.betsPerLineIdx = lastIdx;
                  stage.slot.refs.credits.betsPerLineValue = stage.slot.betsPerLine[stage.slot.refs.credits.betsPerLineIdx].value;
 
                 stage.slot.incrementedBet(stage.slot.refs.credits.betsPerLineValue);
@@ -110,8 +113,8 @@ public class Bettings : MonoBehaviour
     }
 
     /// <summary>
-    /// Picks the highest allowed bet that stays strictly below credit, or returns early if even the
-    /// lowest step times lines is above credit.
+    /// Picks the highest allowed bet up to maxBetPerLine that credit covers, or returns early if
+    /// even the lowest step times lines is above credit.
     /// </summary>
     public void Btn_MaxBet()
     {
@@ -120,14 +123,11 @@ public class Bettings : MonoBehaviour
         if (stage.slot.bAutoSpin || stage.slot.bFreeSpin || stage.freeSpinsUsed) return;
         if (stage.slot.totalFreeSpinCount > 0) return;
 
-        // The search starts at maxBetPerLine - 1, so the entry at maxBetPerLine is never chosen
-        // here.
-        for (int i = stage.slot.refs.credits.maxBetPerLine - 1; i >= 0; i--)
+        for (int i = stage.slot.refs.credits.maxBetPerLine; i >= 0; i--)
         {
             aSlot.BetsWrapper bet = stage.slot.betsPerLine[i];
 
-            // Uses strict less-than, so a bet exactly equal to credit is passed over.
-            if (bet.canBet && (ulong)bet.value * (ulong)stage.slot.refs.credits.linesPlayed < GlobalManager.credit)
+            if (bet.canBet && (ulong)bet.value * (ulong)stage.slot.refs.credits.linesPlayed <= GlobalManager.credit)
             {
                 stage.slot.refs.credits.betsPerLineIdx = i;
                 stage.slot.refs.credits.betsPerLineValue = stage.slot.betsPerLine[i].value;

@@ -120,9 +120,9 @@ public class BezierCurveCreate : MonoBehaviour {
             CurveList.Add (c);
         }
 
-        // Pads the list up to the 60 entries that FixedUpdate reads.
+        // Pads the list up to the 60 entries that FixedUpdate reads, with the end point.
         for (; i < 60; i++) {
-            Vector3 c = PointOnCubicBezier (29f * RatePerFrame);
+            Vector3 c = PointOnCubicBezier (1f);
             CurveList.Add (c);
         }
     }

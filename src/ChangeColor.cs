@@ -10,6 +10,7 @@ using UnityEngine.UI;
 public class ChangeColor : MonoBehaviour {
     public GameObject obj;
     private Color ori_color;
+    private bool changing;
 
     private Color32[] rainbow_colors = {
         new Color32 (241, 95, 95, 255),
@@ -49,9 +50,13 @@ public class ChangeColor : MonoBehaviour {
     }
 
     public void ChangeBGColor () {
-        // The colour is saved at each start, so calling this again while the cycle runs saves a
-        // rainbow colour instead of the original.
-        ori_color = obj.GetComponent<SpriteRenderer> ().color;
+        // A call while the cycle runs keeps the colour saved at its start and restarts the one
+        // cycle.
+        if (!changing) {
+            ori_color = obj.GetComponent<SpriteRenderer> ().color;
+        }
+        changing = true;
+        StopCoroutine ("RainbowColor");
         StartCoroutine ("RainbowColor");
     }
 
@@ -74,6 +79,7 @@ public class ChangeColor : MonoBehaviour {
         // The coroutine was started by name, so it must also be stopped by name.
         StopCoroutine ("RainbowColor");
         obj.GetComponent<SpriteRenderer> ().color = ori_color;
+        changing = false;
     }
 
 }

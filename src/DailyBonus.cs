@@ -76,7 +76,7 @@ public class DailyBonus : MonoBehaviour {
 		StartCoroutine ("DailyBonusEffect", parms);
 
 		panelObj.transform.FindChild ("Day" + daily_cnt + "_Off").transform.localScale = new Vector3 (1.1f, 1.1f, 1.0f);
-		panelObj.transform.FindChild ("Day" + daily_cnt + "_On").transform.FindChild ("DayTxt").GetComponent<Text> ().color = new Color (255.0f, 0.0f, 0.0f, 175.0f);
+		panelObj.transform.FindChild ("Day" + daily_cnt + "_On").transform.FindChild ("DayTxt").GetComponent<Text> ().color = new Color (1.0f, 0.0f, 0.0f, 175.0f / 255.0f);
 		panelObj.transform.FindChild ("Day" + daily_cnt + "_Select").gameObject.SetActive (true);
 
 	}

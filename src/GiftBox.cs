@@ -313,8 +313,6 @@ public class GiftBox : MonoBehaviour {
 	/// Greys out the slot right away so it cannot be sent twice while the request is pending.
 	/// </summary>
 	public void Btn_GiftBoxTakeItem(int num) {
-		// Only one pending claim is tracked; a second tap before the reply moves the index that
-		// the success handler marks.
 		this.GiftBoxTakeItemBtnIdx = num;
 
 		Button itemBtn = items[num].GetComponent<Button>();
@@ -327,10 +325,10 @@ public class GiftBox : MonoBehaviour {
 
 		WWW www = new WWW (GlobalManager.api_svr, reg.data);
 
-		StartCoroutine (GiftBoxTakeItemRequest (www));
+		StartCoroutine (GiftBoxTakeItemRequest (www, num));
 	}
 
-	private IEnumerator GiftBoxTakeItemRequest(WWW www) {
+	private IEnumerator GiftBoxTakeItemRequest(WWW www, int num) {
 
 		yield return www;
 
@@ -340,8 +338,8 @@ public class GiftBox : MonoBehaviour {
 
 			if (json ["res"].ToString () == "success") {
 
-				okayBGs [GiftBoxTakeItemBtnIdx].SetActive (true);
-				okayMarks [GiftBoxTakeItemBtnIdx].SetActive (true);
+				okayBGs [num].SetActive (true);
+				okayMarks [num].SetActive (true);
 
 				giftBoxCount = System.Convert.ToInt32 (json ["count"].ToString ());
 				totalCount.text = "Total " + giftBoxCount + " Items";

@@ -106,10 +106,8 @@ public class LoadingManager : MonoBehaviour {
 		}
 		
 		//guest login
-		DateTime dt = System.DateTime.Now;
-		
-		// Built from the time of day without zero padding, e.g. 14:05:09.120 gives "Guest1459120".
-		string guestId = "Guest" + dt.Hour + "" + dt.Minute + "" + dt.Second + "" + dt.Millisecond;
+		// A new id for each guest, so players on other days or devices never share one.
+		string guestId = "Guest" + Guid.NewGuid ().ToString ("N");
 		GlobalManager.guestId = guestId;
 		getUserInfos (guestId);
 
@@ -238,7 +236,8 @@ public class LoadingManager : MonoBehaviour {
             GlobalManager.prmt_img = list[0];
             GlobalManager.prmt_id = list[1];
         }
-
+        sr.Close();
+        wc.Dispose();
 
 
         if (PlayerPrefs.HasKey("prmt_day"))
@@ -318,7 +317,7 @@ public class LoadingManager : MonoBehaviour {
 
         Uri uri = new Uri(GlobalManager.res_svr + "/prmt/" + GlobalManager.prmt_img);
 
-        wc.DownloadFileAsync(uri, localFile);
+        wc.DownloadFileAsync(uri, localFile, localFile);
     }
 
     /// <summary>
@@ -332,14 +331,17 @@ public class LoadingManager : MonoBehaviour {
 
     void Wc_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
     {
+        ((WebClient)sender).Dispose();
 
-        if (e.Error == null)
+        // Without its image the promotion is not shown; loading goes on either way. The empty file
+        // a failed download leaves is removed, so the next start downloads it again.
+        if (e.Error != null)
         {
-
-            isDone = true;
-
+            File.Delete((string)e.UserState);
+            GlobalManager.prmt_img = string.Empty;
         }
-      
+
+        isDone = true;
     }
 
     IEnumerator StartProgress()

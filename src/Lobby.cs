@@ -34,8 +34,11 @@ public class Lobby : MonoBehaviour {
 	public int bonusCoins;
 
 	private int progress;
+	private int mathIdx;
 	private bool isDown;
-	private bool isDone;
+	// Set by the WebClient callbacks on another thread while LoadScene waits for them.
+	private volatile bool isDone;
+	private bool isFailed;
 
 	void Awake() {
 		
@@ -120,9 +123,10 @@ public class Lobby : MonoBehaviour {
 
 		GlobalManager.bonusMath.Clear ();
 
+		progress = 0;
 		StartCoroutine ("StartProgress");
 
-		int mathIdx = 0;
+		mathIdx = 0;
 		// Busy-waits on the main thread: downloads one table, waits for the WebClient callback to
 		// set isDone, parses it, then moves to the next. Because Unity coroutines cannot run
 		// during this loop, StartProgress only updates once it ends.
@@ -133,6 +137,14 @@ public class Lobby : MonoBehaviour {
 			}
 
 			if (isDone) {
+				// A table that could not be downloaded ends the launch; the player stays in the
+				// lobby.
+				if (isFailed) {
+					isDown = isDone = isFailed = false;
+					StopCoroutine ("StartProgress");
+					loadingPanel.SetActive (false);
+					return;
+				}
 				this.MathParsing (mathStr [mathIdx]);
 				mathIdx++;
 			}
@@ -247,25 +259,22 @@ public class Lobby : MonoBehaviour {
 	}
 
 	void Wc_DownloadProgressChanged (object sender, DownloadProgressChangedEventArgs e) {
-		// The percentage is divided by 5 because five tables are downloaded. It is added on every
-		// progress event, not set, so the total can go past 100.
-		progress += (int)e.ProgressPercentage / 5;
+		// Each of the five tables is a fifth of the whole; the event gives this table's share.
+		progress = (mathIdx * 100 + e.ProgressPercentage) / 5;
 	}
 
 	void Wc_DownloadFileCompleted (object sender, AsyncCompletedEventArgs e) {
 
-		// A failed download never sets isDone, so the loop in LoadScene never ends.
-		if (e.Error == null) {
-			isDone = true;
-		}
+		((WebClient)sender).Dispose ();
+		isFailed = e.Error != null;
+		isDone = true;
 	}
 
 	private IEnumerator StartProgress() {
 		
 		while (this.progress <= 100 && !isDone) {
 			this.percentText.text = this.progress.ToString () + "%";
-			// The loop ends once progress goes past 100 or a download finishes, whichever comes
-			// first.
+			// The loop ends once a download is seen finished, or when LoadScene stops it.
 			yield return true;
 		}
 	}

@@ -52,7 +52,7 @@ public class RollingNumber : MonoBehaviour {
 			yield return null;                                  // 한 프레임 기둘린다
 		}
 
-        coinsText.text = GlobalManager.gm.makecurrency(startVal.ToString());
+        coinsText.text = GlobalManager.gm.makecurrency(endVal.ToString());
 		GlobalManager.gm.localLoad (true);
 	}
 

@@ -82,7 +82,7 @@ public class TimeBonus : MonoBehaviour
 						
 						timeText.text = hour + ":" + minute + ":" + second;	
 						
-						timeStep = 0f;
+						timeStep -= 1f;
 					}
 					else
 						state = State.stop;

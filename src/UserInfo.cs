@@ -94,6 +94,9 @@ public class UserInfo : MonoBehaviour {
 
 
         float startVal = 0.0f;
+        // The thresholds are fetched again on every GetInfo; the bar waits for them.
+        while (!Shop.vip_bonus_list.ContainsKey(GlobalManager.vip_lv))
+            yield return null;
         // Fraction of the next threshold reached, e.g. 500 points of 2000 gives 0.25.
         float endVal = Convert.ToSingle(GlobalManager.vip) / Convert.ToSingle(Shop.vip_bonus_list[GlobalManager.vip_lv]);
 
@@ -101,7 +104,7 @@ public class UserInfo : MonoBehaviour {
 
         while (true) {
             // Grows 1.5 per second, so a full bar takes about 0.67 s. The loop still runs about 2
-            // s, and line 109 snaps to the exact value.
+            // s, and the line after the loop snaps to the exact value.
             float inc = 1.5f * Time.deltaTime;
             startVal += inc;
             if (startVal > endVal)

@@ -25,6 +25,14 @@ public class LoadingTests
         Assert.Equal(GlobalManager.guestId, Play.User.userId);
         Play.Wait(0.1f);
         Assert.Equal(GlobalManager.guestId, Play.Text("NameTxt"));
+
+        // An image that fails to download: loading goes on to the lobby, without the promotion.
+        string image = Path.Combine(AppContext.BaseDirectory, "res", "prmt", "prmt_01.png");
+        File.Move(image, image + ".away");
+        try { Play.Lobby(); }
+        finally { File.Move(image + ".away", image); }
+        Assert.False(Play.Active("PromotionPanel"));
+        Assert.False(File.Exists(Path.Combine(Engine.DataPath, "prmt_01.png")));
     }
 
     [Fact]

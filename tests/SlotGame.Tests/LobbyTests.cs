@@ -37,6 +37,11 @@ public class LobbyTests
         Play.Wait(1.3f);
         Assert.False(Play.Active("DailyBonusPanel"));
         Play.Until(() => GlobalManager.credit == 1100000 && Play.Text("Top/CoinsTxt") == "1,100,000");
+        // A gain smaller than a frame's step still ends on the final amount.
+        Play.Wait(1);
+        Play.Get<RollingNumber>().StartRollingCoin(1000, 1010);
+        Play.Until(() => Play.Text("Top/CoinsTxt") != "1,000");
+        Assert.Equal("1,010", Play.Text("Top/CoinsTxt"));
     }
 
     // The server's count after the next day's sign-in folds into days 1..5.
@@ -268,6 +273,10 @@ public class LobbyTests
     public void EnteringAGameLoadsTheFiveTablesAndTheStage()
     {
         Play.Lobby();
+        // A table that fails to download ends the launch in the lobby.
+        Play.Returns("Managers LoadScene 3");
+        Assert.False(Play.Active("ShopManager/Loading"));
+        Assert.Equal(1, Engine.LoadedScene);
         Play.Do("Managers LoadScene 2");
         Assert.True(Play.Active("ShopManager/Loading"));
         Assert.Equal("90%", Play.Text("Loading/Percent"));

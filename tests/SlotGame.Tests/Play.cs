@@ -70,6 +70,12 @@ static class Play
         return r;
     }
 
+    // A command that must come back: one that hangs fails the test instead of stopping the run.
+    public static void Returns(string line)
+    {
+        Assert.True(System.Threading.Tasks.Task.Run(() => Do(line)).Wait(10000), line + " never returned");
+    }
+
     public static void Wait(float seconds) { Do("wait " + seconds.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
 
     // Runs frames until cond holds; a server answer takes real time, so frames are paced a little.

@@ -37,22 +37,32 @@ public class RuleStageTests
         c.betsPerLineIdx = 9;
         Bet("Btn_PlusBet");
         Assert.Equal(9, c.betsPerLineIdx);
+
+        // Past a blocked step over credit, or blocked up to maxBetPerLine: the bet stays.
+        c.betsPerLineIdx = 2;
+        Play.Slot.betsPerLine[3].canBet = false;
+        GlobalManager.credit = 300;
+        Assert.Equal("100", Bet("Btn_PlusBet"));
+        GlobalManager.credit = 1000000;
+        c.maxBetPerLine = 3;
+        Play.Returns("Managers Btn_PlusBet");
+        Assert.Equal(2, c.betsPerLineIdx);
     }
 
     [Fact]
-    public void MaxBetTakesTheHighestAllowedStepStrictlyBelowCredit()
+    public void MaxBetTakesTheHighestAllowedStepUpToMaxBetPerLineThatCreditCovers()
     {
         Play.Stage();
-        Assert.Equal("10,000", Bet("Btn_MaxBet"));
+        Assert.Equal("20,000", Bet("Btn_MaxBet"));
         GlobalManager.credit = 10000;
+        Assert.Equal("10,000", Bet("Btn_MaxBet"));
+        Play.Slot.betsPerLine[8].canBet = false;
         Assert.Equal("4,000", Bet("Btn_MaxBet"));
-        Play.Slot.betsPerLine[7].canBet = false;
-        Assert.Equal("2,000", Bet("Btn_MaxBet"));
         Play.Slot.refs.credits.maxBetPerLine = 4;
-        Assert.Equal("200", Bet("Btn_MaxBet"));
+        Assert.Equal("400", Bet("Btn_MaxBet"));
         GlobalManager.credit = 19;
         Play.Slot.refs.credits.maxBetPerLine = 9;
-        Assert.Equal("200", Bet("Btn_MaxBet"));
+        Assert.Equal("400", Bet("Btn_MaxBet"));
     }
 
     [Fact]

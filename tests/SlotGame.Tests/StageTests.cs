@@ -21,7 +21,7 @@ public class StageTests
         Play.Do("Managers Btn_MinusBet");
         Assert.Equal("40", Play.Text("Bottom/TotalBetTxt"));
         Play.Do("Managers Btn_MaxBet");
-        Assert.Equal("10,000", Play.Text("Bottom/TotalBetTxt"));
+        Assert.Equal("20,000", Play.Text("Bottom/TotalBetTxt"));
 
         Play.Do("Slot Btn_Spin");
         Play.Do("Managers Btn_MinusBet");
@@ -33,8 +33,8 @@ public class StageTests
         Play.Do("Managers Btn_FreeSpins");
         Play.Do("Managers Btn_MinusBet");
         Play.Do("Managers Btn_PlusBet");
-        Assert.Equal("10,000", Play.Text("Bottom/TotalBetTxt"));
-        Assert.Equal(500, Play.Slot.refs.credits.betsPerLineValue);
+        Assert.Equal("20,000", Play.Text("Bottom/TotalBetTxt"));
+        Assert.Equal(1000, Play.Slot.refs.credits.betsPerLineValue);
     }
 
     [Fact]

@@ -127,7 +127,10 @@ namespace I2.MiniGames
 			if (!mIsPlaying) return;
 				
 			if (!_Game.CanPlayAnotherRound())
+			{
 				StopGame();
+				return;
+			}
 
 			if (mNumFreeRounds>0)
 			{
