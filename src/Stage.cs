@@ -372,7 +372,7 @@ public class Stage : MonoBehaviour {
             return false;
         }
 
-        GlobalManager.gm.LogSlots (slot.name, "coin", (ulong) totalBetValue);
+        GlobalManager.gm.LogSlots (slot.name, "coin", totalBetValue);
 
         GlobalManager.credit -= totalBetValue;
         coinsText.text = GlobalManager.gm.makecurrency (GlobalManager.credit.ToString ());
@@ -386,17 +386,13 @@ public class Stage : MonoBehaviour {
     public int GetRandMathId (mathType type) {
         switch (type) {
             case mathType.NormalMath:
-                int r0 = Random.Range (1, GlobalManager.normalMathIds.Count + 1);
-                return r0;
+                return Random.Range (1, GlobalManager.normalMathIds.Count + 1);
             case mathType.FreeSpinMath:
-                int r1 = Random.Range (1, GlobalManager.freeSpinMathIds.Count + 1);
-                return r1;
+                return Random.Range (1, GlobalManager.freeSpinMathIds.Count + 1);
             case mathType.LuckySpinsMath:
-                int r2 = Random.Range (1, GlobalManager.luckySpinsMathIds.Count + 1);
-                return r2;
+                return Random.Range (1, GlobalManager.luckySpinsMathIds.Count + 1);
             case mathType.LuckyTimeMath:
-                int r3 = Random.Range (1, GlobalManager.luckyTimeMathIds.Count + 1);
-                return r3;
+                return Random.Range (1, GlobalManager.luckyTimeMathIds.Count + 1);
             default:
                 break;
         }
@@ -414,7 +410,6 @@ public class Stage : MonoBehaviour {
                     _type = mathType.NormalMath.ToString ();
                 }
                 return _data [idx] [reel];
-                break;
             case mathType.FreeSpinMath:
                 if (_id != mId || _type != mathType.FreeSpinMath.ToString ()) {
                     MathDataCreate (mId, mathType.FreeSpinMath);
@@ -423,7 +418,6 @@ public class Stage : MonoBehaviour {
                     _type = mathType.FreeSpinMath.ToString ();
                 }
                 return _data [idx] [reel];
-                break;
             case mathType.LuckySpinsMath:
                 if (_id != mId || _type != mathType.LuckySpinsMath.ToString ()) {
                     MathDataCreate (mId, mathType.LuckySpinsMath);
@@ -432,7 +426,6 @@ public class Stage : MonoBehaviour {
                     _type = mathType.LuckySpinsMath.ToString ();
                 }
                 return _data [idx] [reel];
-                break;
             case mathType.LuckyTimeMath:
                 if (_id != mId || _type != mathType.LuckyTimeMath.ToString ()) {
                     MathDataCreate (mId, mathType.LuckyTimeMath);
@@ -441,7 +434,6 @@ public class Stage : MonoBehaviour {
                     _type = mathType.LuckyTimeMath.ToString ();
                 }
                 return _data [idx] [reel];
-                break;
             default:
                 break;
         }
