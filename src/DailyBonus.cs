@@ -42,14 +42,14 @@ public class DailyBonus : MonoBehaviour {
 		for(int i = 0; i < items.Count; i++) {
 			// The result object is keyed by the strings "0", "1", ... rather than being a list, so
 			// item i is looked up by its index as text.
-			var item = items [string.Empty + i + string.Empty] as IDictionary;
+			var item = items [i.ToString ()] as IDictionary;
 
 			int dayCnt = i + 1;
 
-			panelObj.transform.FindChild ("Day" + dayCnt + "_On").transform.FindChild ("AmountTxt").GetComponent<Text> ().text = (GlobalManager.gm.makecurrency ((System.Convert.ToInt32 (item ["coin"]) * bonusMulti).ToString ()).ToString ());
+			panelObj.transform.FindChild ("Day" + dayCnt + "_On").transform.FindChild ("AmountTxt").GetComponent<Text> ().text = GlobalManager.gm.makecurrency ((System.Convert.ToInt32 (item ["coin"]) * bonusMulti).ToString ());
 			// Only the fifth day's slot has a gem amount to show.
 			if (dayCnt == 5) {
-				panelObj.transform.FindChild ("Day" + dayCnt + "_On").transform.FindChild ("GemTxt").GetComponent<Text> ().text = (item ["gem"].ToString ());
+				panelObj.transform.FindChild ("Day" + dayCnt + "_On").transform.FindChild ("GemTxt").GetComponent<Text> ().text = item ["gem"].ToString ();
 			}
 
 		}

@@ -211,7 +211,7 @@ public class GiftBox : MonoBehaviour {
 					shop.resultPanel.SetActive (true);
 				}
 
-				Text t = ((Shop)shop).transform.FindChild ("Result").FindChild ("Descryption").GetComponent<Text> ();
+				Text t = shop.transform.FindChild ("Result").FindChild ("Descryption").GetComponent<Text> ();
 				t.text = "Service maintenance.";
 			}
 			else {

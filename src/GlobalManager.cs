@@ -99,7 +99,7 @@ public class GlobalManager: MonoBehaviour
 
         if(Input.GetKeyDown(KeyCode.Escape))
         {
-            GameObject managers = GameObject.Find("Managers").gameObject;
+            GameObject managers = GameObject.Find("Managers");
 
             if(managers.GetComponent<UserInfo>() != null)
             {   

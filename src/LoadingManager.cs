@@ -73,7 +73,7 @@ public class LoadingManager : MonoBehaviour {
 				}
 
 				// The whole response body is the token.
-				GlobalManager.token = (string)www.text;
+				GlobalManager.token = www.text;
 
 				GooglePlayGames.PlayGamesPlatform.Activate ();
 
@@ -449,7 +449,7 @@ public class LoadingManager : MonoBehaviour {
 
             daily_cnt -= 1;
 
-            IDictionary list = (IDictionary)dic["" + daily_cnt + ""];
+            IDictionary list = (IDictionary)dic[daily_cnt.ToString()];
 
             // vip_lv is 1-based. A level with no loaded tier, including 0, throws
             // KeyNotFoundException.

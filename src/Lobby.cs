@@ -77,7 +77,7 @@ public class Lobby : MonoBehaviour {
 
 		PlayGamesLocalUser userInfo = (PlayGamesLocalUser)Social.localUser;
 		if (userInfo.userName != string.Empty) {
-			userInfoText.text = userInfo.userName.ToString();
+			userInfoText.text = userInfo.userName;
 		} else {
 			userInfoText.text = GlobalManager.userId;
 		}

@@ -19,7 +19,7 @@ public class RollingNumber : MonoBehaviour {
 	public void StartRollingCoin(ulong startVal, ulong endVal) {
 		
 		_endVal = endVal;
-		coinsText.gameObject.transform.localScale = new Vector3 (1.2f, 1.2f, 1f);
+		coinsText.transform.localScale = new Vector3 (1.2f, 1.2f, 1f);
 		System.Object[] parms = new System.Object[2] { startVal, endVal };
 		// Started by name so that StopCoroutine with the same name can stop it.
 		stateCoroutine = StartCoroutine ("RollingCoinCoroutine", parms);
@@ -43,7 +43,7 @@ public class RollingNumber : MonoBehaviour {
 				startVal = endVal;
 			coinsText.text = GlobalManager.gm.makecurrency (startVal.ToString());
 			if (limitTime <= 0.5f) {			// 0.5 초 후의 값은 강조하지 않는다.
-				coinsText.gameObject.transform.localScale = new Vector3 (1f, 1f, 1f);
+				coinsText.transform.localScale = new Vector3 (1f, 1f, 1f);
 			}
 			if (limitTime <= 0f)								// 시간초과
 				break;
@@ -61,8 +61,8 @@ public class RollingNumber : MonoBehaviour {
 	/// </summary>
 	public void StopRollingCoinCoroutine() {					// 더이상 대기하지 않을 경우 함수
 		StopCoroutine ("RollingCoinCoroutine");
-		coinsText.gameObject.transform.localScale = new Vector3 (1f, 1f, 1f);
-		coinsText.GetComponent<Text> ().text = GlobalManager.gm.makecurrency(_endVal.ToString());
+		coinsText.transform.localScale = new Vector3 (1f, 1f, 1f);
+		coinsText.text = GlobalManager.gm.makecurrency(_endVal.ToString());
 		stateCoroutine = null;
 	}
 }

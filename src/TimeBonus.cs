@@ -64,7 +64,7 @@ public class TimeBonus : MonoBehaviour
 		{
 			switch (state) {
 			case State.start:
-				timeStep += Time.deltaTime * 1f;
+				timeStep += Time.deltaTime;
 				if (timeStep > 1f) {
 					if(time > 0)
 					{
@@ -101,7 +101,7 @@ public class TimeBonus : MonoBehaviour
 	{
 		snd.PlaySound(2);
 
-		GameObject fortune = GameObject.Find("TimeBonus").gameObject;
+		GameObject fortune = GameObject.Find("TimeBonus");
 		fortune.transform.localScale = new Vector3(1f,1f,1f);
 
 		// Credit

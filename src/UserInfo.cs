@@ -78,7 +78,7 @@ public class UserInfo : MonoBehaviour {
 
             // Level 7 is the top level, so it shows its own threshold instead of a next one.
             if (GlobalManager.vip_lv == 7) {
-                progVal.text = GlobalManager.gm.makecurrency(GlobalManager.vip.ToString()) + " / " + GlobalManager.gm.makecurrency(Shop.vip_bonus_list[(GlobalManager.vip_lv) - 1].ToString());
+                progVal.text = GlobalManager.gm.makecurrency(GlobalManager.vip.ToString()) + " / " + GlobalManager.gm.makecurrency(Shop.vip_bonus_list[GlobalManager.vip_lv - 1].ToString());
             }
             else {
                 // With 1-based levels, index vip_lv is the threshold of the next level.

@@ -54,7 +54,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get { return tr; } }
-        public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return self; } }
         public bool activeInHierarchy { get { return !destroyed && self && (tr.parent == null || tr.parent.gameObject.activeInHierarchy); } }
         public string tag = "Untagged";

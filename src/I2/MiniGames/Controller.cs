@@ -156,7 +156,7 @@ namespace I2.MiniGames
 			{
                 tb.played = true;
 
-                GameObject fortune = GameObject.Find("TimeBonus").gameObject;
+                GameObject fortune = GameObject.Find("TimeBonus");
                 fortune.transform.localScale = new Vector3(1.5f, 1.5f, 1f);
 
                 AllowRound();               
