@@ -32,9 +32,7 @@ public class DailyBonus : MonoBehaviour {
 
 		bonusText.text = "Enjoy x" + bonusMulti + " bonus now you are VIP Level " + userViplv;
 
-		string daily_bonus_list = GlobalManager.daily_bonus_list;
-
-		var dic = Json.Deserialize (daily_bonus_list) as IDictionary;
+		var dic = Json.Deserialize (GlobalManager.daily_bonus_list) as IDictionary;
 		var items = dic ["result"] as IDictionary;
 
 		GameObject panelObj = userDailyBonusPanel.transform.FindChild ("Panel").gameObject;

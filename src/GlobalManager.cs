@@ -272,8 +272,7 @@ public class GlobalManager: MonoBehaviour
             vip_lv = PlayerPrefs.GetInt("vip_class");
             vip_bonus_list = PlayerPrefs.GetString("vip_bonus");
             
-            string temp_credit = PlayerPrefs.GetString("credit");
-            credit = System.Convert.ToUInt64(temp_credit);
+            credit = System.Convert.ToUInt64(PlayerPrefs.GetString("credit"));
             lst = PlayerPrefs.GetInt("lst");
             fst = PlayerPrefs.GetInt("fst");
             gem = PlayerPrefs.GetInt("gem");
@@ -393,14 +392,10 @@ public class GlobalManager: MonoBehaviour
         if(str.Contains("."))
         {
             string[] strArr = str.Split('.');
-            string result1 = string.Format("{0:#,0}", double.Parse(strArr[0]));
-            string result2 = string.Format("{0}.{1}", result1, strArr[1]);
-            return result2;
+            return string.Format("{0:#,0}.{1}", double.Parse(strArr[0]), strArr[1]);
         }
 
-        string result = string.Format("{0:#,0}", double.Parse(str));
-        string pay = string.Format("{0}", result);
-        return pay;
+        return string.Format("{0:#,0}", double.Parse(str));
     }
 
     public void HandleNotification(string message, Dictionary<string, object> additionalData, bool isActive)
@@ -431,9 +426,7 @@ public class GlobalManager: MonoBehaviour
         }
 
         rijndaelCipher.Clear();
-        string encryptedText = System.Convert.ToBase64String(encrypted);
-        
-        return encryptedText;
+        return System.Convert.ToBase64String(encrypted);
     }
 
     public void LocalPush(string title, int time)

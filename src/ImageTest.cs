@@ -19,12 +19,11 @@ public class ImageTest : MonoBehaviour {
 	IEnumerator imgLoadRequest (WWW www)
 	{
 		yield return www;
-		Sprite sprite = new Sprite ();
 
 		if (www.error == null) {
 			// The texture is cut to a fixed 1000 by 563 rect from the bottom-left corner, so a
 			// smaller download would fail to create the sprite.
-			sprite = Sprite.Create (www.texture, new Rect(0.0f, 0.0f, 1000.0f, 563.0f), Vector2.zero);
+			Sprite sprite = Sprite.Create (www.texture, new Rect(0.0f, 0.0f, 1000.0f, 563.0f), Vector2.zero);
 			obj.transform.FindChild ("Image").GetComponent<Image> ().sprite = sprite;
 
 			if (!obj.activeSelf) {

@@ -287,9 +287,7 @@ public class Lobby : MonoBehaviour {
 
 		while(!ao.isDone)
 		{
-			float p = ao.progress * 100.0f;
-			int pRound = Mathf.RoundToInt (p);
-			this.percentText.text = pRound.ToString () + "%";
+			this.percentText.text = Mathf.RoundToInt (ao.progress * 100.0f).ToString () + "%";
 			yield return true;
 		}
 	}

@@ -54,12 +54,6 @@ public class LuckySpins : MonoBehaviour
             progress.fillAmount = progress.fillAmount + adViewValue;
             count = count + adViewValue;
 
-            double percent;
-
-            // percent is computed here but never read.
-            percent = count / 1f * 100;
-            percent = System.Math.Truncate(percent);
-
             if (count >= 1f)
             {
                 LuckySpinsStart();
@@ -84,11 +78,6 @@ public class LuckySpins : MonoBehaviour
         {
             count = count + spinValue;
             progress.fillAmount = progress.fillAmount + spinValue;
-
-            double percent;
-
-            percent = count / 1f * 100;
-            percent = System.Math.Truncate(percent);
 
             if (count >= 1f)
             {

@@ -20,8 +20,7 @@ public class Promotion : MonoBehaviour
 			byte[] fileData = File.ReadAllBytes (Application.persistentDataPath + "/" + GlobalManager.prmt_img);
 			Texture2D tex = new Texture2D(600,600);
 			tex.LoadImage(fileData);
-			Sprite s = new Sprite();
-			s = Sprite.Create(tex,new Rect(0,0,600,600),Vector2.zero);
+			Sprite s = Sprite.Create(tex,new Rect(0,0,600,600),Vector2.zero);
 
 			GameObject obj = promotionPanel.transform.FindChild ("Image").gameObject;
 			obj.GetComponentInChildren<Image>().sprite = s;
@@ -71,8 +70,7 @@ public class Promotion : MonoBehaviour
 			promotionPanel.SetActive (false);
 
 			GlobalManager.gm.localLoad(true);
-			string dt_now = DateTime.Now.ToString();
-			PlayerPrefs.SetString("prmt_day", dt_now);
+			PlayerPrefs.SetString("prmt_day", DateTime.Now.ToString());
 			GlobalManager.prmt_day = false;
 		}
 	}

@@ -51,8 +51,7 @@ public class UserInfo : MonoBehaviour {
         bonusVal.text = "x" + temp;
         fstVal.text = "x" + (temp*10) + "K";
 
-        Image UserInfoClassImg1 = userInfoClassImg1.GetComponent<Image>();
-        UserInfoClassImg1.sprite = spriteObj[GlobalManager.vip_lv - 1];
+        userInfoClassImg1.GetComponent<Image>().sprite = spriteObj[GlobalManager.vip_lv - 1];
         GetVipBonusExpList();
 
     }
@@ -141,8 +140,7 @@ public class UserInfo : MonoBehaviour {
             googleLogin.SetActive(true);
         }
         
-        Image UserInfoClassImg2 = userInfoClassImg2.GetComponent<Image>();
-        UserInfoClassImg2.sprite = spriteObj[GlobalManager.vip_lv - 1];
+        userInfoClassImg2.GetComponent<Image>().sprite = spriteObj[GlobalManager.vip_lv - 1];
 
         if (GlobalManager.vip_lv == 7) {//단계의 vip 레벨이 7이면 바는 최대로
             progress.GetComponent<Image>().fillAmount = 1f;

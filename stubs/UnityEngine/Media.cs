@@ -29,8 +29,6 @@ namespace UnityEngine
     {
         public Texture2D texture;
 
-        public Sprite() { }
-
         /// <summary>Throws ArgumentException when the rect lies outside the texture.</summary>
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
         {
