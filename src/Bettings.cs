@@ -47,10 +47,10 @@ public class Bettings : MonoBehaviour
                         break;
                     }
                 }
-                ulong a = (ulong)stage.slot.betsPerLine[stage.slot.refs.credits.betsPerLineIdx].value;
+                ulong betValue = (ulong)stage.slot.betsPerLine[stage.slot.refs.credits.betsPerLineIdx].value;
                 // Goes back to the previous bet if bet times lines would exceed credit, e.g. 50 per
                 // line over 20 lines is 1000, so with 900 credit the previous step stays.
-                if (a * (ulong)stage.slot.refs.credits.linesPlayed > GlobalManager.credit)
+                if (betValue * (ulong)stage.slot.refs.credits.linesPlayed > GlobalManager.credit)
                     stage.slot.refs.credits.betsPerLineIdx = lastIdx;
                  stage.slot.refs.credits.betsPerLineValue = stage.slot.betsPerLine[stage.slot.refs.credits.betsPerLineIdx].value;
 

@@ -68,7 +68,7 @@ public class GlobalManager: MonoBehaviour
     public GameObject exitPanel;
 
     private float nextTime;
-    private float TimeLeft = 3f;
+    private float checkInterval = 3f;
 
     void Awake()
     {
@@ -85,7 +85,7 @@ public class GlobalManager: MonoBehaviour
     {   
         if(Time.time >= nextTime)
         {
-            nextTime = Time.time + TimeLeft;
+            nextTime = Time.time + checkInterval;
 
             if(Application.internetReachability == NetworkReachability.NotReachable)
             {

@@ -190,17 +190,17 @@ public class Lobby : MonoBehaviour {
 		string filePath = Application.persistentDataPath + "/" + fileName;
 			
 		StreamReader sr = new StreamReader(filePath);
-		string sTmp1 = string.Empty;
-		string sTmp2 = string.Empty;
+		string lastId = string.Empty;
+		string line = string.Empty;
 
 		if (mathName != "BonusMath") {
-			while ((sTmp2 = sr.ReadLine ()) != null) {
+			while ((line = sr.ReadLine ()) != null) {
 
-				string[] arrStr = sTmp2.Split (new char[] { ',' });
+				string[] arrStr = line.Split (new char[] { ',' });
 
 				// Column 1 is the group id. The id is saved once each time it changes, so rows
 				// that belong together have to be next to each other in the file.
-				if (sTmp1 != arrStr [1]) {
+				if (lastId != arrStr [1]) {
 					if (mathName == "NormalMath") {
 						GlobalManager.normalMathIds.Add (System.Convert.ToInt16 (arrStr [1]));
 					} else if (mathName == "FreeSpinMath") {
@@ -210,43 +210,41 @@ public class Lobby : MonoBehaviour {
 					} else if (mathName == "LuckyTimeMath") {
 						GlobalManager.luckyTimeMathIds.Add (System.Convert.ToInt16 (arrStr [1]));
 					}
-					sTmp1 = arrStr [1];
-				} else {
-					sTmp1 = arrStr [1];
+					lastId = arrStr [1];
 				}
 
 				// Each row is stored without its first column; a row with more than seven fields
 				// would overflow the six-slot array.
-				int[] intArrStr = new int[6];
+				int[] row = new int[6];
 
 				for (int i = 1; i < arrStr.Length; i++) {
-					intArrStr.SetValue (System.Convert.ToInt16 (arrStr [i]), i - 1);
+					row [i - 1] = System.Convert.ToInt16 (arrStr [i]);
 				}
 
 				if (mathName == "NormalMath") {
-					GlobalManager.normalMathData.Add (intArrStr);
+					GlobalManager.normalMathData.Add (row);
 				} else if (mathName == "FreeSpinMath") {
-					GlobalManager.freeSpinMathData.Add (intArrStr);
+					GlobalManager.freeSpinMathData.Add (row);
 				} else if (mathName == "LuckySpinsMath") {
-					GlobalManager.luckySpinsMathData.Add (intArrStr);
+					GlobalManager.luckySpinsMathData.Add (row);
 				} else if (mathName == "LuckyTimeMath") {
-					GlobalManager.luckyTimeMathData.Add (intArrStr);
+					GlobalManager.luckyTimeMathData.Add (row);
 				}
 			}
 		} else {
-			while ((sTmp2 = sr.ReadLine ()) != null) {
+			while ((line = sr.ReadLine ()) != null) {
 
-				string[] arrStr = sTmp2.Split (new char[] { ',' });
+				string[] arrStr = line.Split (new char[] { ',' });
 
 				// BonusMath rows keep all their columns and are expected to hold exactly two
 				// values.
-				int[] intArrStr = new int[2];
+				int[] row = new int[2];
 
 				for (int i = 0; i < arrStr.Length; i++) {
-					intArrStr.SetValue (System.Convert.ToInt16 (arrStr [i]), i);
+					row [i] = System.Convert.ToInt16 (arrStr [i]);
 				}
 
-				GlobalManager.bonusMath.Add (intArrStr);
+				GlobalManager.bonusMath.Add (row);
 			}
 		}
 			
@@ -348,10 +346,10 @@ public class Lobby : MonoBehaviour {
 		{
 			// Coins rise by earningCoins/0.5 per second, so the full amount is reached in about
 			// half a second; the values are capped, not stopped, at the target.
-			double incValue1 = (float)earningCoins * (Time.deltaTime / 0.5f);
-			double incValue2 = earningGems * (Time.deltaTime / time);
-			beforeUserCoins += (ulong)incValue1;
-			beforeUserGems += (int)incValue2;
+			double coinStep = (float)earningCoins * (Time.deltaTime / 0.5f);
+			double gemStep = earningGems * (Time.deltaTime / time);
+			beforeUserCoins += (ulong)coinStep;
+			beforeUserGems += (int)gemStep;
 
 			if (beforeUserCoins > afterUserCoins) {
 				beforeUserCoins = afterUserCoins;

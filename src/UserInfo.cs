@@ -45,11 +45,11 @@ public class UserInfo : MonoBehaviour {
         vipPoint.text = GlobalManager.gm.makecurrency(GlobalManager.vip.ToString());
         // vip_lv is 1-based, so level 1 reads entry 0. The FST value is the multiplier times ten
         // in thousands, e.g. 3 gives "x30K".
-        int temp = Shop.vip_bonus[GlobalManager.vip_lv - 1];
-        coinVal.text = "x" + temp;
-        ticketVal.text = "x" + temp;
-        bonusVal.text = "x" + temp;
-        fstVal.text = "x" + (temp*10) + "K";
+        int bonusMulti = Shop.vip_bonus[GlobalManager.vip_lv - 1];
+        coinVal.text = "x" + bonusMulti;
+        ticketVal.text = "x" + bonusMulti;
+        bonusVal.text = "x" + bonusMulti;
+        fstVal.text = "x" + (bonusMulti*10) + "K";
 
         userInfoClassImg1.GetComponent<Image>().sprite = spriteObj[GlobalManager.vip_lv - 1];
         GetVipBonusExpList();
