@@ -23,7 +23,7 @@ public class Stage : MonoBehaviour {
     /// value up to the new total.
     /// </summary>
     [HideInInspector] public ulong credits_before = 0;       // the credits held before the next wins are added.
-    [HideInInspector] public ulong lastEarningCoins = 0;     // credits iof the last round, for win count adujst use.
+    [HideInInspector] public ulong lastEarningCoins = 0;     // credits of the last round, for the win count-off.
 
     private GameObject luckyTime;
     private GameObject freeSpins;
@@ -238,7 +238,7 @@ public class Stage : MonoBehaviour {
                 luckyTime.transform.FindChild ("TimeCount").GetComponent<Text> ().text = luckyTimeCount.ToString ();
                 increaseFillAmount++;
 
-                // LuckTime Ticket image fill amount setting
+                // Lucky time ticket image fill amount
                  luckySpinTicketImg.fillAmount = increaseFillAmount / 60f;
 
                 // The lucky time music starts once per bonus, and only when no other background
@@ -351,7 +351,7 @@ public class Stage : MonoBehaviour {
 
     // -------------------Credits Changing once BetIdx is known.------------------------
 
-    // INFORM BET PHASE THROW IN FINAL EARNINGS. .WALLET BALANCE ADJUST IS DEFFERED UNTIL A LATER TIME..
+    // INFORM BET PHASE THROW IN FINAL EARNINGS. .WALLET BALANCE ADJUST IS DEFERRED UNTIL A LATER TIME..
     // ADD ANY PENDING EARNINGS TO THE CURRENT CREDITS, RESET AND GO.
     public void awardWin (ulong earningCoins) {
         credits_before = GlobalManager.credit;
@@ -382,7 +382,7 @@ public class Stage : MonoBehaviour {
 
     // ---------------Math Data Reel From GlobalManager--------------------
 
-    // ReturnRandom MathId
+    // Returns a random math id
     public int GetRandMathId (mathType type) {
         switch (type) {
             case mathType.NormalMath:
@@ -399,13 +399,13 @@ public class Stage : MonoBehaviour {
         return 0;
     }
 
-    // Reurn Gm Math Data.
+    // Returns a value of the math data kept in GlobalManager.
     public int GetMathData (int mId, int idx, int reel, mathType type) {
         switch (type) {
             case mathType.NormalMath:
                 if (_id != mId || _type != mathType.NormalMath.ToString ()) {
                     MathDataCreate (mId, mathType.NormalMath);
-                    Debug.Log ("NomalMath / MathId: " + mId + " Created.");
+                    Debug.Log ("NormalMath / MathId: " + mId + " Created.");
                     _id = mId;
                     _type = mathType.NormalMath.ToString ();
                 }

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Job 1: sign-in and load from scene 0.
+// Sign-in and load from scene 0.
 public class LoadingTests
 {
     [Fact]

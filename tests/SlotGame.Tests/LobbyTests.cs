@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 2-9 and 11 of the lobby, and the rules they rest on.
+// The lobby's parts, and the rules they rest on.
 public class LobbyTests
 {
     static string Day(int d, string part) { return "Panel/Day" + d + part; }

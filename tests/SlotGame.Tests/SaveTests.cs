@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Job 23: save and load through PlayerPrefs and the server.
+// Save and load through PlayerPrefs and the server.
 public class SaveTests
 {
     [Fact]

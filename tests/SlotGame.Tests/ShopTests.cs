@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
-// Job 10 from the lobby: the shop's sections, an unpaid and a paid buy, closing.
+// The shop from the lobby: the shop's sections, an unpaid and a paid buy, closing.
 public class ShopTests
 {
     [Fact]

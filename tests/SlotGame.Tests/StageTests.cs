@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.Advertisements;
 using Xunit;
 
-// Jobs 12-22 and 24: the slot stage, from its handlers to what a person sees and the server stores.
+// The slot stage, from its handlers to what a person sees and the server stores.
 public class StageTests
 {
     static Stage St { get { return Play.Get<Stage>(); } }
